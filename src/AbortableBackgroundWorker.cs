@@ -54,7 +54,6 @@ namespace System.ComponentModel
 			try
 			{
 				base.OnDoWork(e);
-				this.workerThread = null;
 			}
 			catch (System.Threading.ThreadAbortException)
 			{
@@ -62,6 +61,10 @@ namespace System.ComponentModel
 				// Without ResetAbort the abort would rethrow at the end of this catch; resetting
 				// lets the worker finish normally and report completion as cancelled.
 				System.Threading.Thread.ResetAbort();
+			}
+			finally
+			{
+				this.workerThread = null;
 			}
 		}
 

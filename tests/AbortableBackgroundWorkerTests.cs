@@ -43,5 +43,16 @@ public class AbortableBackgroundWorkerTests
 		Assert.Equal(42, result.Result);
 		worker.RunWork(null);
 		Assert.Same(error, result.Error);
+		// The failed RunWork ran on this thread: Abort must not target it afterwards.
+		worker.RunWorkerAsync(1);
+		try
+		{
+			worker.Abort();
+		}
+		catch (ThreadAbortException)
+		{
+			Thread.ResetAbort();
+			Assert.Fail("Abort aborted the caller's thread.");
+		}
 	}
 }
