@@ -70,12 +70,15 @@ namespace System.ComponentModel
 
 		public void Abort()
 		{
-			if (!base.IsBusy)
+			if (base.IsBusy)
+			{
+				// Sets CancellationPending first, so a handler polling it can stop.
+				base.CancelAsync();
+			}
+			else if (this.workerThread == null)
 			{
 				return;
 			}
-			// Sets CancellationPending first, so a handler polling it can stop.
-			base.CancelAsync();
 			try
 			{
 				if (this.workerThread != null)

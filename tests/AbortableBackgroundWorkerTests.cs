@@ -54,5 +54,11 @@ public class AbortableBackgroundWorkerTests
 			Thread.ResetAbort();
 			Assert.Fail("Abort aborted the caller's thread.");
 		}
+		// Abort from another thread reaches work that RunWork runs on this thread.
+		AbortableBackgroundWorker blocked = new AbortableBackgroundWorker();
+		blocked.DoWork += (s, e) => { new Thread(blocked.Abort).Start(); Thread.Sleep(3000); };
+		blocked.RunWorkerCompleted += (s, e) => result = e;
+		blocked.RunWork(null);
+		Assert.True(result.Cancelled);
 	}
 }
