@@ -81,9 +81,10 @@ namespace System.ComponentModel
 			}
 			try
 			{
-				if (this.workerThread != null)
+				System.Threading.Thread thread = this.workerThread;
+				if (thread != null)
 				{
-					this.workerThread.Abort();
+					thread.Abort();
 					this.workerThread = null;
 				}
 			}
