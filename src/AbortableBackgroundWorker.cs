@@ -75,10 +75,6 @@ namespace System.ComponentModel
 				// Sets CancellationPending first, so a handler polling it can stop.
 				base.CancelAsync();
 			}
-			else if (this.workerThread == null)
-			{
-				return;
-			}
 			try
 			{
 				System.Threading.Thread thread = this.workerThread;
